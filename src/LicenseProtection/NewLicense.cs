@@ -85,6 +85,11 @@ this.ResumeLayout(false);
 
 		#endregion
 
+		private void button1_Click(object sender, System.EventArgs e)
+		{
+			System.Diagnostics.Process.Start("http://www.contoso.com/");
+		}
+
 		private void button2_Click(object sender, System.EventArgs e)
 		{
 			this.Close();
@@ -113,6 +118,40 @@ this.ResumeLayout(false);
 	private string TrialFile2;
     private string CompanyUrl;
 
+        public LicenseApp(string CompanyName, string ProductName, string RCode, string CompanyUrl)
+        {
+            this.CompanyName = CompanyName;
+            this.ProductName = ProductName;
+            this.RCode = RCode;
+            this.CompanyUrl = CompanyUrl;
+
+            string folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), ComputeChainedHash(CompanyName));
+            Directory.CreateDirectory(folder);
+            string name = Path.Combine(folder, ComputeChainedHash(ProductName));
+            LicenseFile = name + ".lic";
+            TrialFile = name + ".trial";
+            TrialFile2 = name + ".trial2";
+        }
+
+        private static string getHash(HashAlgorithm algorithm, string input)
+        {
+            using (algorithm)
+            {
+                byte[] data = algorithm.ComputeHash(System.Text.Encoding.UTF8.GetBytes(input));
+                System.Text.StringBuilder sb = new System.Text.StringBuilder();
+                foreach (byte b in data)
+                {
+                    sb.Append(b.ToString("x2"));
+                }
+                return sb.ToString();
+            }
+        }
+
+        public static string getMd5Hash(string input) { return getHash(MD5.Create(), input); }
+        public static string getSha1Hash(string input) { return getHash(SHA1.Create(), input); }
+        public static string getSha256(string input) { return getHash(SHA256.Create(), input); }
+        public static string getSha384(string input) { return getHash(SHA384.Create(), input); }
+        public static string getSha512(string input) { return getHash(SHA512.Create(), input); }
 
 	public static bool verifyMd5Hash(string input, string hash)
         {
@@ -306,6 +345,17 @@ this.ResumeLayout(false);
 				sw.WriteLine(CheckKey);
 				sw.Close();
 			}
+        }
+
+        private bool recheck(string EnteredKey, string User, string Email, string OrderId, string Processor)
+        {
+            return !(string.IsNullOrEmpty(EnteredKey) || string.IsNullOrEmpty(User) || string.IsNullOrEmpty(Email)
+                || string.IsNullOrEmpty(OrderId) || string.IsNullOrEmpty(Processor));
+        }
+
+        private string ProduceKey(string EnteredKey, string User, string Email, string OrderId)
+        {
+            return ComputeChainedHash(EnteredKey + User + Email + OrderId);
         }
 
 		public bool isRegistered()
@@ -503,6 +553,25 @@ this.ResumeLayout(false);
 
             return true;
 
+        }
+
+        private bool goonline(string OrderId, ref string Email, ref string Processor)
+        {
+            // the order server answers with the order's email and payment processor, one a line
+            try
+            {
+                using (System.Net.WebClient client = new System.Net.WebClient())
+                {
+                    string[] answer = client.DownloadString(CompanyUrl + "order?id=" + Uri.EscapeDataString(OrderId)).Split('\n');
+                    Email = answer[0].Trim();
+                    Processor = answer[1].Trim();
+                    return true;
+                }
+            }
+            catch (Exception)
+            {
+                return false;
+            }
         }
 
         private void RegisterProductActivate(string EnteredKey, string User, string Email, string OrderId, string Processor)

@@ -69,5 +69,10 @@ this.ResumeLayout(false);
 
 }
 		#endregion
+
+		private void button1_Click(object sender, System.EventArgs e)
+		{
+			System.Diagnostics.Process.Start("http://www.contoso.com/");
+		}
 	}
 }
